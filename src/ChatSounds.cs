@@ -169,8 +169,7 @@ namespace Obravan.ChatSounds
 
                 }
 
-                string result = orig(self);
-                return result;
+                return orig(self);
             };
 
             On.RoR2.AudioManager.VolumeConVar.SetString += (On.RoR2.AudioManager.VolumeConVar.orig_SetString orig, BaseConVar self, string newValue)=> {
