@@ -88,7 +88,7 @@ namespace Obravan.ChatSounds
                         // triggers nothing.
                         if (networkUser.GetCurrentBody() != null)
                         {
-                            List<AudioClip> levelSounds = new List<AudioClip>();
+                            List<AudioClip> messageSounds = new List<AudioClip>();
 
 
                             // Builds an alternation such as "ahoy|bonk|oof". When two names could
@@ -123,11 +123,11 @@ namespace Obravan.ChatSounds
                                     AudioClip sound = sounds.First(clip => clip.name == match.Value);
                                     if (sound != null)
                                     {
-                                        levelSounds.Add(sound);
+                                        messageSounds.Add(sound);
                                     }
                                 }
                             }
-                            if (levelSounds.Count > 0)
+                            if (messageSounds.Count > 0)
                             {
 
 
@@ -138,7 +138,7 @@ namespace Obravan.ChatSounds
                                 // Running start offset for the next clip. For clips of 1.0 s and
                                 // 2.0 s, the offsets are 0 s and 1.4 s, and the total is 3.8 s.
                                 float currentQueueSeconds = 0;
-                                levelSounds.ForEach(delegate (AudioClip sound) {
+                                messageSounds.ForEach(delegate (AudioClip sound) {
                                     // Gives each clip its own AudioSource so the scheduled clips
                                     // do not replace one another.
                                     AudioSource audioSource = audioPlayer.AddComponent<AudioSource>();
