@@ -1,4 +1,4 @@
-// Tests of the plugin's jobs: load, chat sounds, volume and cleanup. The plugin's state is
+// Tests of the plugin: load, chat sounds, volume and cleanup. The plugin's state is
 // static, so all tests share one plugin and run one after another.
 using System;
 using System.IO;
